@@ -139,8 +139,8 @@ namespace CyroLia.Services
                 NumberHandling = null,
                 PropertyName = "RequestId",
                 JsonPropertyName = null,
+                AttributeProviderFactory = static () => typeof(global::CyroLia.Community.SubmitHymn).GetProperty("RequestId", global::System.Reflection.BindingFlags.NonPublic | global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance, null, typeof(string), global::System.Array.Empty<global::System.Type>(), null),
             };
-            info0.AttributeProviderFactory = static () => typeof(global::CyroLia.Community.SubmitHymn).GetProperty("RequestId", global::System.Reflection.BindingFlags.NonPublic | global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance, null, typeof(string), global::System.Array.Empty<global::System.Type>(), null);
             properties[0] = global::System.Text.Json.Serialization.Metadata.JsonMetadataServices.CreatePropertyInfo<string>(options, info0);
             properties[0].IsGetNullable = false;
             properties[0].IsSetNullable = false;
@@ -160,8 +160,8 @@ namespace CyroLia.Services
                 NumberHandling = null,
                 PropertyName = "Hymn",
                 JsonPropertyName = null,
+                AttributeProviderFactory = static () => typeof(global::CyroLia.Community.SubmitHymn).GetProperty("Hymn", global::System.Reflection.BindingFlags.NonPublic | global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance, null, typeof(global::CyroLia.Community.HymnProposal), global::System.Array.Empty<global::System.Type>(), null),
             };
-            info1.AttributeProviderFactory = static () => typeof(global::CyroLia.Community.SubmitHymn).GetProperty("Hymn", global::System.Reflection.BindingFlags.NonPublic | global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance, null, typeof(global::CyroLia.Community.HymnProposal), global::System.Array.Empty<global::System.Type>(), null);
             properties[1] = global::System.Text.Json.Serialization.Metadata.JsonMetadataServices.CreatePropertyInfo<global::CyroLia.Community.HymnProposal>(options, info1);
             properties[1].IsGetNullable = false;
             properties[1].IsSetNullable = false;
@@ -251,8 +251,8 @@ namespace CyroLia.Services
                 NumberHandling = null,
                 PropertyName = "RequestId",
                 JsonPropertyName = null,
+                AttributeProviderFactory = static () => typeof(global::CyroLia.Community.SubmitSuggestion).GetProperty("RequestId", global::System.Reflection.BindingFlags.NonPublic | global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance, null, typeof(string), global::System.Array.Empty<global::System.Type>(), null),
             };
-            info0.AttributeProviderFactory = static () => typeof(global::CyroLia.Community.SubmitSuggestion).GetProperty("RequestId", global::System.Reflection.BindingFlags.NonPublic | global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance, null, typeof(string), global::System.Array.Empty<global::System.Type>(), null);
             properties[0] = global::System.Text.Json.Serialization.Metadata.JsonMetadataServices.CreatePropertyInfo<string>(options, info0);
             properties[0].IsGetNullable = false;
             properties[0].IsSetNullable = false;
@@ -272,8 +272,8 @@ namespace CyroLia.Services
                 NumberHandling = null,
                 PropertyName = "Suggestion",
                 JsonPropertyName = null,
+                AttributeProviderFactory = static () => typeof(global::CyroLia.Community.SubmitSuggestion).GetProperty("Suggestion", global::System.Reflection.BindingFlags.NonPublic | global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance, null, typeof(global::CyroLia.Community.Suggestion), global::System.Array.Empty<global::System.Type>(), null),
             };
-            info1.AttributeProviderFactory = static () => typeof(global::CyroLia.Community.SubmitSuggestion).GetProperty("Suggestion", global::System.Reflection.BindingFlags.NonPublic | global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.Instance, null, typeof(global::CyroLia.Community.Suggestion), global::System.Array.Empty<global::System.Type>(), null);
             properties[1] = global::System.Text.Json.Serialization.Metadata.JsonMetadataServices.CreatePropertyInfo<global::CyroLia.Community.Suggestion>(options, info1);
             properties[1].IsGetNullable = false;
             properties[1].IsSetNullable = false;

@@ -14,7 +14,11 @@ using global::CyroLia.Community;
 namespace CyroLia.Services
 {
     /// <summary>
-    /// Provides metadata about member services types.
+    /// Source-generated System.Text.Json context for the community service.
+    ///
+    /// Every type the service serializes or deserializes is listed here, so
+    /// the source generator can emit typed metadata and serializers for them.
+    /// Names are written in camel case and matched case-insensitively.
     /// </summary>
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Text.Json.SourceGeneration", "10.0.14.42308")]
     [global::System.Text.Json.Serialization.JsonSourceGenerationOptionsAttribute(PropertyNamingPolicy = JsonKnownNamingPolicy.CamelCase, PropertyNameCaseInsensitive = true)]
