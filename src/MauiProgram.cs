@@ -78,6 +78,7 @@ namespace CyroLia
                         Timeout = TimeSpan.FromMinutes(3)
                     }),
                     Path.Combine(FileSystem.AppDataDirectory, "bible-search")));
+            builder.Services.AddSingleton<IMemberSessionStore, SecureMemberSessionStore>();
             builder.Services.AddSingleton<CommunityClient>();
             var app = builder.Build();
             // This stays null until CreateMauiApp returns. It serves code that cannot take
