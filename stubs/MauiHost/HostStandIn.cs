@@ -6,7 +6,7 @@ using Microsoft.Maui.Dispatching;
 
 namespace MauiHost;
 
-public static class HostStandIn
+public static partial class HostStandIn
 {
     internal static readonly object Gate = new();
     internal static readonly List<Uri> LaunchedList = [];
@@ -26,15 +26,16 @@ public static class HostStandIn
             Picks.Enqueue(path);
     }
 
-    // May be called again: every service is re-pointed at the new folder, and the records and picks are cleared.
+    // May be called again: every service is re-pointed at the new folder; the records, picks and answers are cleared.
     public static void Start(string folder)
     {
         folder = Directory.CreateDirectory(folder).FullName;
         lock (Gate)
         {
-            foreach (IList list in new IList[] { LaunchedList, SharedList, DialledList, SpokenList })
+            foreach (IList list in new IList[] { LaunchedList, SharedList, DialledList, SpokenList, AlertList })
                 list.Clear();
             Picks.Clear();
+            Answers.Clear();
         }
 
         DispatcherProvider.SetCurrent(StandInDispatcher.Instance);

@@ -1,0 +1,11 @@
+using CyroLia.Controls;
+
+namespace CyroLia.Views;
+
+public sealed class SettingsPage : WorshipPage
+{
+    public SettingsPage()
+    {
+        Title = "Settings";
+    }
+}
