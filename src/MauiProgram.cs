@@ -65,6 +65,7 @@ namespace CyroLia
             });
 
             builder.Services.AddSingleton<BibleService>();
+            builder.Services.AddSingleton<PdfExporter>();
             // The search client gets its own HttpClient with a three-minute timeout, so the shared
             // 30-second client above does not limit it. Its files live under the app data folder.
             builder.Services.AddSingleton(_ =>

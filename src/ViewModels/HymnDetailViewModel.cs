@@ -103,6 +103,9 @@ public sealed class HymnDetailViewModel : ViewModelBase
         OnPropertyChanged(string.Empty);
     }
 
+    public Task SuggestAsync(string kind, int? stanza, int? line, string comment) =>
+        MemberAccess.Client.SubmitSuggestionAsync(_hymn!, kind, stanza, line, comment);
+
     public void BeginSeek() => _seeking = true;
 
     /// <summary>Seeks to a share (0 to 1) of the accompaniment.</summary>

@@ -3,6 +3,7 @@ using CyroLia.Infrastructure.Database;
 using CyroLia.Infrastructure.Database.Entities;
 using CyroLia.Infrastructure.Seed;
 using CyroLia.Models;
+using CyroLia.Services;
 
 namespace CyroLia.ViewModels;
 
@@ -13,14 +14,17 @@ namespace CyroLia.ViewModels;
 public sealed class HymnListViewModel : ViewModelBase
 {
     private readonly IHymnRepository _repository;
+    private readonly PdfExporter _exporter;
     private IReadOnlyList<HymnEntity> _hymns = [];
     private IReadOnlyList<RccgOnlineReference> _onlineReferences = [];
-    private string _searchText = "";
+    private string _searchText = "", _exportFrom = "", _exportTo = "";
     private bool _seeded;
 
-    public HymnListViewModel(IHymnRepository repository)
+    public HymnListViewModel(IHymnRepository repository, PdfExporter exporter)
     {
         _repository = repository;
+        _exporter = exporter;
+        ExportCommand = new Command(async () => await ExportAsync());
         SearchCommand = new Command(async () => await SearchAsync());
         OpenHymnCommand = new Command<HymnEntity>(async hymn => await Shell.Current.GoToAsync($"HymnDetailPage?id={hymn.Id}"));
         EditHymnCommand = new Command<HymnEntity>(async hymn => await Shell.Current.GoToAsync($"EditHymnPage?id={hymn.Id}"));
@@ -45,6 +49,11 @@ public sealed class HymnListViewModel : ViewModelBase
 
     public string SearchText { get => _searchText; set => Set(ref _searchText, value ?? ""); }
 
+    /// <summary>Hymn numbers bounding the PDF export; both blank exports the hymns shown.</summary>
+    public string ExportFrom { get => _exportFrom; set => Set(ref _exportFrom, value ?? ""); }
+    public string ExportTo { get => _exportTo; set => Set(ref _exportTo, value ?? ""); }
+
+    public ICommand ExportCommand { get; }
     public ICommand SearchCommand { get; }
     public ICommand OpenHymnCommand { get; }
     public ICommand EditHymnCommand { get; }
@@ -68,6 +77,21 @@ public sealed class HymnListViewModel : ViewModelBase
         OnlineReferences = string.IsNullOrWhiteSpace(SearchText)
             ? []
             : RccgOnlineReferences.Search(SearchText, RccgOnlineReferences.AvailableAlongside(await _repository.GetAllAsync()));
+    }
+
+    private async Task ExportAsync()
+    {
+        // A number that does not read counts as 0, which the selection refuses as not positive.
+        static int? Bound(string text) => string.IsNullOrWhiteSpace(text) ? null : int.TryParse(text.Trim(), out var n) ? n : 0;
+        try
+        {
+            var file = await _exporter.ExportHymnsAsync(Hymns, Bound(ExportFrom), Bound(ExportTo));
+            await Share.Default.RequestAsync(new ShareFileRequest { Title = "Hymns", File = new ShareFile(file) });
+        }
+        catch (ArgumentException exception)
+        {
+            await Alert("Export PDF", exception.Message);
+        }
     }
 
     private async Task DeleteAsync(HymnEntity hymn)

@@ -76,6 +76,41 @@ public partial class HymnDetailPage : WorshipPage
         });
     }
 
+    /// <summary>
+    /// Asks for a stanza and line (both optional), the kind of correction and a comment, and sends
+    /// them to the AppManagers; a location the lyrics do not have is refused with its message.
+    /// </summary>
+    private async void OnSuggestClicked(object? sender, EventArgs e)
+    {
+        if (_viewModel.LoadedHymnId == 0)
+        {
+            return;
+        }
+
+        const string title = "Suggest a correction";
+        var stanza = await DisplayPromptAsync(title, "Stanza number (leave blank for the whole hymn)", keyboard: Keyboard.Numeric);
+        var line = string.IsNullOrWhiteSpace(stanza) ? "" : await DisplayPromptAsync(title, "Line number in that stanza (optional)", keyboard: Keyboard.Numeric);
+        var kind = stanza is null || line is null ? null
+            : await DisplayActionSheetAsync("What kind of correction?", "Cancel", null, "Wording", "Spelling", "Missing line", "Credits", "Other");
+        var comment = kind is null or "Cancel" ? null : await DisplayPromptAsync(title, "What should change?");
+        if (string.IsNullOrWhiteSpace(comment))
+        {
+            return;
+        }
+
+        // A number that does not read counts as 0, which no stanza or line has.
+        static int? Number(string? text) => string.IsNullOrWhiteSpace(text) ? null : int.TryParse(text, out var n) ? n : 0;
+        try
+        {
+            await _viewModel.SuggestAsync(kind!, Number(stanza), Number(line), comment);
+            await DisplayAlertAsync("Suggestion sent", "Thank you. An AppManager will review it.", "OK");
+        }
+        catch (Exception exception)
+        {
+            await DisplayAlertAsync(title, exception.Message, "OK");
+        }
+    }
+
     protected override void OnDisappearing()
     {
         // Stop playback before leaving so audio does not keep running off-page.

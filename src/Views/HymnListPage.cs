@@ -43,12 +43,20 @@ public sealed class HymnListPage : WorshipPage
         online.Add(references);
         online.SetBinding(IsVisibleProperty, nameof(HymnListViewModel.HasOnlineReferences));
 
+        var from = new Entry { Placeholder = "From no.", Keyboard = Keyboard.Numeric, WidthRequest = 100 };
+        var to = new Entry { Placeholder = "To no.", Keyboard = Keyboard.Numeric, WidthRequest = 100 };
+        from.SetBinding(Entry.TextProperty, nameof(HymnListViewModel.ExportFrom));
+        to.SetBinding(Entry.TextProperty, nameof(HymnListViewModel.ExportTo));
+        var export = new Button { Text = "Export PDF", MinimumHeightRequest = 44 };
+        export.SetDynamicResource(StyleProperty, "SecondaryButton");
+        export.SetBinding(Button.CommandProperty, nameof(HymnListViewModel.ExportCommand));
+
         Content = new ScrollView
         {
             Content = new VerticalStackLayout
             {
                 Padding = 16, Spacing = 10, MaximumWidthRequest = 760,
-                Children = { heading, search, add, hymns, online }
+                Children = { heading, search, add, new HorizontalStackLayout { Spacing = 8, Children = { from, to, export } }, hymns, online }
             }
         };
     }

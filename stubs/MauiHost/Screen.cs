@@ -3,11 +3,17 @@ namespace MauiHost;
 
 public static partial class HostStandIn
 {
-    // Polls every 10 ms; app code often loads its data in async void OnAppearing.
+    // Polls every 10 ms; app code often loads its data in async void OnAppearing. With no UI thread the app may
+    // change a screen while it is read: such a reading is discarded.
     public static async Task WaitUntil(Func<bool> condition, int timeoutMs = 5000)
     {
         var deadline = Environment.TickCount64 + timeoutMs;
-        while (!condition())
+        bool Holds()
+        {
+            try { return condition(); }
+            catch (InvalidOperationException) { return false; }
+        }
+        while (!Holds())
         {
             if (Environment.TickCount64 > deadline)
                 throw new TimeoutException($"The condition did not hold within {timeoutMs} ms.");
