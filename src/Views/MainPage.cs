@@ -9,6 +9,7 @@ public sealed class MainPage : WorshipPage
 {
     private readonly IHymnRepository _repository;
     private readonly Label _count = new();
+    private bool _seeded;
 
     public MainPage(IHymnRepository repository)
     {
@@ -32,7 +33,12 @@ public sealed class MainPage : WorshipPage
     protected override async void OnAppearing()
     {
         base.OnAppearing();
-        await HymnSeeder.SeedAsync(_repository);
+        // The packs are imported once per page, as the hymn list does; later visits only count.
+        if (!_seeded)
+        {
+            await HymnSeeder.SeedAsync(_repository);
+            _seeded = true;
+        }
         var count = await _repository.CountAsync();
         _count.Text = $"{count} {(count == 1 ? "hymn" : "hymns")} in your library";
     }
