@@ -25,6 +25,7 @@ public sealed class BiblePage : WorshipPage
     private readonly Dictionary<BibleTranslation, CheckBox> _searchIn = [];
     private CancellationTokenSource? _searching;
     private bool _choosing;
+    private int _reads;
 
     public BiblePage(BibleService bible, BibleSearchService search, PdfExporter exporter)
     {
@@ -120,6 +121,7 @@ public sealed class BiblePage : WorshipPage
             _books.SelectedItem = Translation.Books.FirstOrDefault(b => b.Name == (_books.SelectedItem as BibleBook)?.Name) ?? Translation.Books[0];
         }
         _chapters.ItemsSource = Translation.ChapterNumbers(Book).ToList();
+        _chapters.SelectedIndex = -1;
         _choosing = false;
         _chapters.SelectedIndex = 0;
     }
@@ -128,12 +130,16 @@ public sealed class BiblePage : WorshipPage
     {
         if (_chapters.SelectedItem is null)
             return;
+        var read = ++_reads;
         _reference.Text = $"{Book.Name} {Chapter}";
         _verses.Clear();
         _error.Text = "";
         try
         {
-            foreach (var verse in (await _bible.ReadChapterAsync(Translation, Book, Chapter)).Verses)
+            var passage = await _bible.ReadChapterAsync(Translation, Book, Chapter);
+            if (read != _reads)
+                return;
+            foreach (var verse in passage.Verses)
             {
                 var text = new Label { Text = $"{verse.Number} {verse.Text}", FontFamily = "BookSerif", LineHeight = 1.35 };
                 text.SetDynamicResource(Label.FontSizeProperty, "ReadingFontSize");
@@ -149,14 +155,15 @@ public sealed class BiblePage : WorshipPage
         }
         catch (InvalidOperationException exception)
         {
-            _error.Text = exception.Message;
+            if (read == _reads)
+                _error.Text = exception.Message;
         }
     }
 
     private async Task SearchAsync()
     {
         _searching?.Cancel();
-        using var searching = _searching = new CancellationTokenSource();
+        var searching = _searching = new CancellationTokenSource();
         var translations = _searchIn.Where(choice => choice.Value.IsChecked).Select(choice => choice.Key).ToList();
         _hits.Clear();
         (_totals.Text, _unavailable.Text) = ("", "");

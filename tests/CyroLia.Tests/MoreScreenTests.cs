@@ -28,10 +28,17 @@ public class MoreScreenTests(CommunityServerFixture server) : IClassFixture<Comm
         AppHarness.Click(bible, "Search");
         await HostStandIn.WaitUntil(() => HostStandIn.Describe(bible).Any(t => t.StartsWith("718 matches in 1 of 1 resources · the first 500 shown")));
         const string hit = "Genesis 1:3 · WEB — In the beginning was the Word, and the Word was with God.";
-        await AppHarness.Shows(bible, hit);
+        await HostStandIn.WaitUntil(() => HostStandIn.Describe(bible).Count(t => t.Contains(" · WEB — ")) == 500);
         AppHarness.Click(bible, hit);
         await AppHarness.Shows(bible, "3 In the beginning was the Word, and the Word was with God.");
         await AppHarness.Shows(bible, "Genesis 1");
+
+        // A new book reads its first chapter; a second search runs as the first did.
+        HostStandIn.Find<Picker>(bible, p => p.Title == "Book").SelectedIndex = 1;
+        await HostStandIn.WaitUntil(() => HostStandIn.Describe(bible).Any(t => t.StartsWith("Exodus 1 (World English Bible) is not saved on this device")));
+        HostStandIn.Find<Entry>(bible, e => e.Placeholder == "Words to search for").Text = "shepherd";
+        AppHarness.Click(bible, "Search");
+        await HostStandIn.WaitUntil(() => HostStandIn.Describe(bible).Any(t => t.StartsWith("713 matches in 1 of 1 resources")));
     }
 
     [Fact]
