@@ -1,5 +1,5 @@
 // Stand-in for the WinUI types of the Windows host that WelcomePage names: a window's content
-// element, which keeps the key handlers added to it. Nothing here raises key events.
+// element, which keeps the key handlers added to it, and a key press that raises them.
 namespace Microsoft.UI.Xaml
 {
     public sealed class RoutedEvent
@@ -17,6 +17,15 @@ namespace Microsoft.UI.Xaml
 
         public void RemoveHandler(RoutedEvent routedEvent, Delegate handler) =>
             _handlers.Remove((routedEvent, handler));
+
+        /// <summary>A key pressed while this element has the keyboard: the KeyDown handlers run.</summary>
+        public void PressKey()
+        {
+            var args = new Input.KeyRoutedEventArgs();
+            foreach (var (routedEvent, handler) in _handlers.ToList())
+                if (routedEvent == KeyDownEvent)
+                    ((Input.KeyEventHandler)handler)(this, args);
+        }
     }
 
     public class Window

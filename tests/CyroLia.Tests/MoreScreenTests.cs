@@ -13,16 +13,19 @@ public class MoreScreenTests(CommunityServerFixture server) : IClassFixture<Comm
     public async Task BibleScreenReadsSearchesAndOpensAHit()
     {
         var (_, shell) = await AppHarness.StartAsync();
-        // The whole WEB text and Genesis 1, saved as an earlier search and reading keep them.
-        var web = BibleTranslation.Available.Single(t => t.Id == "web");
-        var folder = Path.Combine(FileSystem.AppDataDirectory, "bible-search");
-        await new BibleSearchService(new BibleTextClient(new HttpClient(new Server())), folder).SearchAsync("x", [web]);
-        await new BibleService(new HttpClient(new Server())).ReadChapterAsync(web, BibleCatalog.Books[0], 1);
-
         var bible = await shell.GoToAsync<BiblePage>("//bible");
         await AppHarness.Shows(bible, "1 Yahweh is my shepherd; I shall lack nothing.");
-        HostStandIn.Find<Picker>(bible, p => p.Title == "Chapter").SelectedItem = 24;
-        await HostStandIn.WaitUntil(() => HostStandIn.Describe(bible).Any(t => t.StartsWith("Psalms 24 (World English Bible) is not saved on this device")));
+        // Chapters read through the start's network, from bible-api.com (WEB), GetBible (YLT) and HelloAO (BSB, with
+        // its notes); a new book or translation reads its first chapter, even when chapter 1 was selected.
+        Picker Choice(string title) => HostStandIn.Find<Picker>(bible, p => p.Title == title);
+        Choice("Chapter").SelectedItem = 24;
+        await AppHarness.Shows(bible, "1 " + Server.VerseText(19, 24, 1));
+        Choice("Translation").SelectedItem = BibleTranslation.Available.Single(t => t.Id == "ylt");
+        await AppHarness.Shows(bible, "1 " + Server.VerseText(19, 1, 1));
+        Choice("Book").SelectedIndex = 42;
+        await AppHarness.Shows(bible, "1 " + Server.VerseText(43, 1, 1));
+        Choice("Translation").SelectedItem = BibleTranslation.Available.Single(t => t.Id == "BSB");
+        await AppHarness.Shows(bible, "Note: " + Server.Footnote(43, 1));
 
         HostStandIn.Find<Entry>(bible, e => e.Placeholder == "Words to search for").Text = "the BEGINNING";
         AppHarness.Click(bible, "Search");
@@ -33,9 +36,7 @@ public class MoreScreenTests(CommunityServerFixture server) : IClassFixture<Comm
         await AppHarness.Shows(bible, "3 In the beginning was the Word, and the Word was with God.");
         await AppHarness.Shows(bible, "Genesis 1");
 
-        // A new book reads its first chapter; a second search runs as the first did.
-        HostStandIn.Find<Picker>(bible, p => p.Title == "Book").SelectedIndex = 1;
-        await HostStandIn.WaitUntil(() => HostStandIn.Describe(bible).Any(t => t.StartsWith("Exodus 1 (World English Bible) is not saved on this device")));
+        // A second search runs as the first did.
         HostStandIn.Find<Entry>(bible, e => e.Placeholder == "Words to search for").Text = "shepherd";
         AppHarness.Click(bible, "Search");
         await HostStandIn.WaitUntil(() => HostStandIn.Describe(bible).Any(t => t.StartsWith("713 matches in 1 of 1 resources")));

@@ -24,7 +24,7 @@ public class StartAndHymnScreenTests(CommunityServerFixture server) : IClassFixt
     [Fact]
     public async Task StartsThroughTheWelcomeToTheShellAndHome()
     {
-        var (window, shell) = await AppHarness.StartAsync();
+        var (window, shell) = await AppHarness.StartAsync(byKey: true);
 
         Assert.Equal(["Home", "Hymns", "Bible", "Support", "Settings"], shell.Items.SelectMany(i => i.Items).Select(t => t.Title));
         await AppHarness.Shows(shell.CurrentPage, "6 hymns in your library");
