@@ -13,6 +13,11 @@ public sealed class ReadingToolbar : ContentView
         BindableProperty.Create(nameof(IsCompact), typeof(bool), typeof(ReadingToolbar), false,
             propertyChanged: (toolbar, _, compact) => ((ReadingToolbar)toolbar)._caption.IsVisible = !(bool)compact);
 
+    // The size shown follows the reading size resource, which any toolbar may change.
+    private static readonly BindableProperty ShownSizeProperty =
+        BindableProperty.Create("ShownSize", typeof(double), typeof(ReadingToolbar), DefaultSize,
+            propertyChanged: (toolbar, _, size) => ((ReadingToolbar)toolbar)._size.Text = $"{size:0} pt");
+
     private readonly Label _caption = new() { Text = "Text options apply to hymns and Bible chapters" };
     private readonly Label _size = new() { VerticalOptions = LayoutOptions.Center };
 
@@ -33,6 +38,7 @@ public sealed class ReadingToolbar : ContentView
             Children = { _caption, new HorizontalStackLayout { Spacing = 8, Children = { smaller, larger, _size } } }
         };
         Apply(Size);
+        SetDynamicResource(ShownSizeProperty, "ReadingFontSize");
     }
 
     public bool IsCompact

@@ -8,8 +8,8 @@ using CyroLia.Services;
 namespace CyroLia.ViewModels;
 
 /// <summary>
-/// "Submit for review": the hymn is kept on this device, held for review, and sent to the
-/// AppManagers as a proposal.
+/// "Submit for review": the hymn is sent to the AppManagers as a proposal and, once sent, kept on
+/// this device, held for review.
 /// </summary>
 public sealed class AddHymnViewModel : HymnFormViewModel
 {
@@ -38,10 +38,9 @@ public sealed class AddHymnViewModel : HymnFormViewModel
             return;
         var hymn = new HymnEntity();
         ApplyTo(hymn);
-        string requestId, message;
         try
         {
-            requestId = await _community.SubmitHymnAsync(new HymnProposal
+            hymn.SourceKey = HymnIsolation.CommunityPrefix + await _community.SubmitHymnAsync(new HymnProposal
             {
                 Number = hymn.HymnNumber, Title = hymn.Title, Denomination = hymn.Denomination, Collection = hymn.CollectionTitle,
                 Edition = hymn.Edition, Lyrics = hymn.Lyrics, Language = hymn.Language.ToString(), Author = hymn.LyricsBy,
@@ -50,16 +49,14 @@ public sealed class AddHymnViewModel : HymnFormViewModel
                 CopyrightStatus = hymn.CopyrightStatus.ToString(), Category = hymn.Category.ToString(), Theme = hymn.Theme.ToString(),
                 Meter = hymn.Meter.ToString(), KeySignature = hymn.KeySignature.ToString()
             });
-            message = "Your hymn was sent for AppManager approval. It is kept on this device, held for review, until then.";
         }
         catch (Exception exception)
         {
-            requestId = Guid.NewGuid().ToString("N");
-            message = $"Your hymn is kept on this device, held for review, but it could not be sent: {exception.Message}";
+            await Alert("Submit for review", $"Your hymn could not be sent, so it is not kept: {exception.Message}");
+            return;
         }
-        hymn.SourceKey = HymnIsolation.CommunityPrefix + requestId;
         await Repository.AddAsync(hymn);
-        await Alert("Submitted for review", message);
+        await Alert("Submitted for review", "Your hymn was sent for AppManager approval. It is kept on this device, held for review, until then.");
         await Shell.Current.GoToAsync("..");
     }
 }

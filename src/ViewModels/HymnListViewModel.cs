@@ -76,7 +76,7 @@ public sealed class HymnListViewModel : ViewModelBase
         Hymns = await _repository.SearchAsync(SearchText);
         OnlineReferences = string.IsNullOrWhiteSpace(SearchText)
             ? []
-            : RccgOnlineReferences.Search(SearchText, RccgOnlineReferences.AvailableAlongside(await _repository.GetAllAsync()));
+            : RccgOnlineReferences.Search(SearchText, RccgOnlineReferences.AvailableAlongside(HymnIsolation.Visible(await _repository.GetAllAsync())));
     }
 
     private async Task ExportAsync()

@@ -60,6 +60,7 @@ public sealed class GlobalReferencePage : WorshipPage
     private void Show()
     {
         _results.Clear();
+        (_title.Text, _subtitle.Text, _details.Text, _text.Text, _link.IsVisible) = ("", "", "", "", false);
         foreach (var entry in ReferenceCatalog.Search(_entries, (string)_category.SelectedItem, _words.Text))
         {
             var button = new Button { Text = $"{entry.Title} · {entry.Subtitle}", MinimumHeightRequest = 44 };

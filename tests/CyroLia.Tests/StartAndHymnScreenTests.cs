@@ -161,7 +161,6 @@ public class StartAndHymnScreenTests(CommunityServerFixture server) : IClassFixt
     {
         Environment.SetEnvironmentVariable(CyroLia.Services.CommunityClient.AddressVariable, server.Server.Urls.Single());
         var (_, shell) = await AppHarness.StartAsync();
-        await MemberAccess.Client.SignInAsync("bob@example.org", "peace");
         var list = await shell.GoToAsync<HymnListPage>("//hymns");
         ((HymnListViewModel)list.BindingContext).AddHymnCommand.Execute(null);
         await HostStandIn.WaitUntil(() => shell.CurrentPage is AddHymnPage);
@@ -171,7 +170,14 @@ public class StartAndHymnScreenTests(CommunityServerFixture server) : IClassFixt
         model.SaveCommand.Execute(null);
         await HostStandIn.WaitUntil(() => HostStandIn.Alerts.Contains("Missing details: Please enter the Title. [OK]"));
 
+        // Signed out, the proposal is not sent: nothing is kept and the form stays open.
         model.Title = "Song of the Harvest";
+        model.SaveCommand.Execute(null);
+        await HostStandIn.WaitUntil(() => HostStandIn.Alerts.Any(a => a.StartsWith("Submit for review: Your hymn could not be sent, so it is not kept: Sign in from Settings")));
+        Assert.IsType<AddHymnPage>(shell.CurrentPage);
+        Assert.DoesNotContain(await Repository.GetAllAsync(), h => h.Title == "Song of the Harvest");
+
+        await MemberAccess.Client.SignInAsync("bob@example.org", "peace");
         model.SaveCommand.Execute(null);
         await HostStandIn.WaitUntil(() => shell.CurrentPage is HymnListPage);
         Assert.StartsWith("Submitted for review: Your hymn was sent for AppManager approval.", HostStandIn.Alerts[^1]);
