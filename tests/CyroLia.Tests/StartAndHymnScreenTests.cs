@@ -17,7 +17,8 @@ public class StartAndHymnScreenTests(CommunityServerFixture server) : IClassFixt
         var id = (await Repository.GetAllAsync()).Single(h => h.Title == title).Id;
         var page = await shell.GoToAsync<HymnDetailPage>($"HymnDetailPage?id={id}");
         var model = (HymnDetailViewModel)page.BindingContext;
-        await HostStandIn.WaitUntil(() => model.LoadedHymnId == id && model.AudioTitle != "");
+        // The hymns opened here have a piano clip: its player is made last.
+        await HostStandIn.WaitUntil(() => model.LoadedHymnId == id && model.CanPlayPiano);
         return (page, model);
     }
 
