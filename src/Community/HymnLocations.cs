@@ -4,10 +4,10 @@ public static class HymnLocations
 {
     /// <summary>
     /// A stanza is a block separated by a blank line. Line endings are normalised first so
-    /// "\r\n\r\n" also splits, and blank blocks are dropped, so three blank lines still divide only
-    /// two stanzas.
+    /// "\r\n\r\n" also splits, and blank blocks, spaces alone included, are dropped, so three blank
+    /// lines still divide only two stanzas.
     /// </summary>
-    public static string[] Stanzas(string lyrics) => lyrics.ReplaceLineEndings("\n").Split("\n\n", StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).ToArray();
+    public static string[] Stanzas(string lyrics) => lyrics.ReplaceLineEndings("\n").Split("\n\n", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
     /// <summary>
     /// Lines are not trimmed or filtered, so a stanza that contains a whitespace-only line still
     /// counts that line.
